@@ -1872,9 +1872,9 @@ namespace Welririx.CDR.Building
                         revTypeKey = tempRevCVG.ReviewType.ReviewTypeKey;
                     }
                     int linkKey = doesReviewLinkExist(revTypeKey, (string)GetStateValue(m_groupInGrid));
-                    // Any link key of 1 or less is accepted, as is the link's own key. Any other
-                    // key means the type is already linked elsewhere in the group.
-                    if (linkKey <= 1 || linkKey == tempRevCVG.ReviewTypeCodeViolationGroupKey)
+                    // A link key of 0 (no link for this type) is accepted, as is the link's own
+                    // key. Any other key means the type is already linked elsewhere in the group.
+                    if (linkKey == 0 || linkKey == tempRevCVG.ReviewTypeCodeViolationGroupKey)
                     {
                         if (revTypeKey != tempRevCVG.ReviewType.ReviewTypeKey)
                         {
@@ -1950,9 +1950,9 @@ namespace Welririx.CDR.Building
                     insTypeKey = tempInsCVG.InspectionType.InspectionTypeKey;
                     }
                     int linkKey = doesInspLinkExist(insTypeKey, (string)GetStateValue(m_groupInGrid));
-                    // Any link key of 1 or less is accepted, as is this row's own link key. Any
-                    // other key rejects the change as a duplicate within the group.
-                    if (linkKey <= 1 || linkKey == tempInsCVG.InspectionTypeCodeViolationGroupKey)
+                    // A link key of 0 (no link for this type) is accepted, as is this row's own
+                    // link key. Any other key rejects the change as a duplicate within the group.
+                    if (linkKey == 0 || linkKey == tempInsCVG.InspectionTypeCodeViolationGroupKey)
                     {
                         if (insTypeKey != tempInsCVG.InspectionType.InspectionTypeKey)
                         {
