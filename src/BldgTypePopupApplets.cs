@@ -42,15 +42,22 @@ namespace Welririx.CDR.Building
     }
 
     //<summary>
-    //Popup that lists the inspection types of the application type whose key the caller passes in info[1]
+    //Popup that lists the inspection or review types of the application type whose key the caller
+    //passes in info[1]
     //</summary>
-    public class BldgInspectionTypePopupApplet : VisualApplet
+    public abstract class BldgTypePopupApplet : VisualApplet
     {
-        private const string m_typeCollId = "InspectionTypeCollection";
+        //InspectionType or ReviewType: names the view, the collection and its CompList id
+        private readonly string m_typeName;
+
+        protected BldgTypePopupApplet(string typeName)
+        {
+            m_typeName = typeName;
+        }
 
         protected override string PageUrl
         {
-            get { return PagePath + "/BldgInspectionTypePopup.ascx"; }
+            get { return PagePath + "/Bldg" + m_typeName + "Popup.ascx"; }
         }
 
         protected override Result SetDefaultValues()
@@ -58,16 +65,16 @@ namespace Welririx.CDR.Building
             Result result = base.SetDefaultValues();
             try
             {
-                IInspectionTypeCollection typeColl = (IInspectionTypeCollection)NewComponent("Welririx.CDR.Building.InspectionTypeCollection", CurrentUser);
+                IBuildingTypeCollection typeColl = (IBuildingTypeCollection)NewComponent("Welririx.CDR.Building." + m_typeName + "Collection", CurrentUser);
                 if (typeColl != null)
                 {
                     typeColl.ApplicationTypeKey = (int)CallerInfo[1];
                     typeColl.Load();
-                    CompList.Add(typeColl, m_typeCollId);
+                    CompList.Add(typeColl, m_typeName + "Collection");
                 }
                 else
                 {
-                    OpenMessageBox("Unable to create InspectionTypeCollection component.");
+                    OpenMessageBox("Unable to create " + m_typeName + "Collection component.");
                 }
             }
             catch (Exception exp)
@@ -78,40 +85,13 @@ namespace Welririx.CDR.Building
         }
     }
 
-    //<summary>
-    //Popup that lists the review types of the application type whose key the caller passes in info[1]
-    //</summary>
-    public class BldgReviewTypePopupApplet : VisualApplet
+    public class BldgInspectionTypePopupApplet : BldgTypePopupApplet
     {
-        private const string m_typeCollId = "ReviewTypeCollection";
+        public BldgInspectionTypePopupApplet() : base("InspectionType") { }
+    }
 
-        protected override string PageUrl
-        {
-            get { return PagePath + "/BldgReviewTypePopup.ascx"; }
-        }
-
-        protected override Result SetDefaultValues()
-        {
-            Result result = base.SetDefaultValues();
-            try
-            {
-                IReviewTypeCollection typeColl = (IReviewTypeCollection)NewComponent("Welririx.CDR.Building.ReviewTypeCollection", CurrentUser);
-                if (typeColl != null)
-                {
-                    typeColl.ApplicationTypeKey = (int)CallerInfo[1];
-                    typeColl.Load();
-                    CompList.Add(typeColl, m_typeCollId);
-                }
-                else
-                {
-                    OpenMessageBox("Unable to create ReviewTypeCollection component.");
-                }
-            }
-            catch (Exception exp)
-            {
-                OpenErrorBox(exp);
-            }
-            return result;
-        }
+    public class BldgReviewTypePopupApplet : BldgTypePopupApplet
+    {
+        public BldgReviewTypePopupApplet() : base("ReviewType") { }
     }
 }

@@ -124,7 +124,7 @@ namespace Welririx.CDR.Building
     //<summary>
     //The types of one application type, for the type popups
     //</summary>
-    public abstract class BuildingTypeCollection : BuildingCollection
+    public abstract class BuildingTypeCollection : BuildingCollection, IBuildingTypeCollection
     {
         private readonly string m_table;
 
@@ -150,7 +150,7 @@ namespace Welririx.CDR.Building
         }
     }
 
-    public class InspectionTypeCollection : BuildingTypeCollection, IInspectionTypeCollection
+    public class InspectionTypeCollection : BuildingTypeCollection
     {
         public InspectionTypeCollection() : base("InspectionType") { }
 
@@ -160,7 +160,7 @@ namespace Welririx.CDR.Building
         }
     }
 
-    public class ReviewTypeCollection : BuildingTypeCollection, IReviewTypeCollection
+    public class ReviewTypeCollection : BuildingTypeCollection
     {
         public ReviewTypeCollection() : base("ReviewType") { }
 

@@ -70,14 +70,8 @@ namespace Welririx.CDR.Building
         Result ValidateReviewType();
     }
 
-    //<summary>The types of one application type, for the type popups</summary>
-    public interface IInspectionTypeCollection : IBusinessObject, IEnumerable
-    {
-        int ApplicationTypeKey { get; set; }
-        Result Load();
-    }
-
-    public interface IReviewTypeCollection : IBusinessObject, IEnumerable
+    //<summary>The inspection or review types of one application type, for the type popups</summary>
+    public interface IBuildingTypeCollection : IBusinessObject, IEnumerable
     {
         int ApplicationTypeKey { get; set; }
         Result Load();

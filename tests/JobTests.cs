@@ -1,4 +1,5 @@
 using System.Linq;
+using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -15,6 +16,8 @@ namespace BldgCodeViolationManager.Tests
         [Fact]
         public void OpensTheTreePageWithItsRoot()
         {
+            Host = new AppletHost(m_file, new int[0]);
+            Host.Open("Welririx.CDR.Building.BldgCodeViolationManagerApplet");
             Assert.Equal("trCodeViolationTree", Host.Tree.ID);
             Assert.Equal("Root", Host.Tree.Root.ID);
             Assert.Empty(Host.Errors);

@@ -272,22 +272,29 @@ namespace Welririx.UI.Web
             Dictionary<string, string> cells = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(line, "(\\w+)=(\"([^\"]*)\"|\\S*)"))
                 cells[m.Groups[1].Value] = m.Groups[3].Success ? m.Groups[3].Value : m.Groups[2].Value;
-            switch (verb)
+            try
             {
-                case "expand": Expand(rest(1)); break;
-                case "select": Select(rest(1)); break;
-                case "menu": Menu(words[1], rest(2)); break;
-                case "click": Click(rest(1)); break;
-                case "set": Set(words[1], Regex.Replace(line.Trim(), "^set\\s+\\S+\\s?", "")); break;
-                case "add": Add(words[1], cells); break;
-                case "edit": Edit(words[1], words[2], cells); break;
-                case "delete": Delete(words[1], words[2]); break;
-                case "save": Save(); break;
-                case "lookup": Lookup(words[1], words[2]); break;
-                case "pick": Pick(words.Skip(1).ToArray()); break;
-                case "quit": Close(); return "Closed.";
-                case "show": Act(() => Result.Success); break;
-                default: Messages.Clear(); Errors.Clear(); Validations.Clear(); Errors.Add("Unknown action: " + verb); break;
+                switch (verb)
+                {
+                    case "expand": Expand(rest(1)); break;
+                    case "select": Select(rest(1)); break;
+                    case "menu": Menu(words[1], rest(2)); break;
+                    case "click": Click(rest(1)); break;
+                    case "set": Set(words[1], Regex.Replace(line.Trim(), "^set\\s+\\S+\\s?", "")); break;
+                    case "add": Add(words[1], cells); break;
+                    case "edit": Edit(words[1], words[2], cells); break;
+                    case "delete": Delete(words[1], words[2]); break;
+                    case "save": Save(); break;
+                    case "lookup": Lookup(words[1], words[2]); break;
+                    case "pick": Pick(words.Skip(1).ToArray()); break;
+                    case "quit": Close(); return "Closed.";
+                    case "show": Act(() => Result.Success); break;
+                    default: Act(() => { throw new ArgumentException("Unknown action: " + verb); }); break;
+                }
+            }
+            catch (IndexOutOfRangeException)
+            {
+                Act(() => { throw new ArgumentException("Missing words in: " + line); });
             }
             return Screen();
         }
