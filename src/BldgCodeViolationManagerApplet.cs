@@ -865,7 +865,7 @@ namespace Welririx.CDR.Building
                     ICodeViolationCollection tempCVColl = (ICodeViolationCollection)CompList.GetByID(m_cvTypeCollId);
                     if (CV != null && tempCVColl != null)
                     {
-                        if (gridState != null || gridState.AddedRows.Count > 0)
+                        if (gridState != null && gridState.AddedRows.Count > 0)
                         {
                             result = CV.BeginTransaction();
                             try
@@ -1070,7 +1070,7 @@ namespace Welririx.CDR.Building
                     ICodeViolationCollection tempCVColl = (ICodeViolationCollection)CompList.GetByID(m_cvTypeCollId);
                     if (CV != null && tempCVColl != null)
                     {
-                        if (gridState != null || gridState.UpdatedRows.Count > 0)
+                        if (gridState != null && gridState.UpdatedRows.Count > 0)
                         {
                             result = CV.BeginTransaction();
                             try
