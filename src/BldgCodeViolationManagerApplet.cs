@@ -522,9 +522,9 @@ namespace Welririx.CDR.Building
                 // The category node appears only for users with this access id.
                 if (CurrentUser.HasAccess(2206))
                 {
-                    TreeNodeWeb instaPermitNode = new TreeNodeWeb("PCAT_" + nodeID.Substring(6), "Review Types");
-                    instaPermitNode.IconUrl = "none";
-                    Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeID, instaPermitNode, true));
+                    TreeNodeWeb reviewTypeNode = new TreeNodeWeb("PCAT_" + nodeID.Substring(6), "Review Types");
+                    reviewTypeNode.IconUrl = "none";
+                    Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeID, reviewTypeNode, true));
                     // The category node is marked as having no children, so expanding it loads
                     // nothing and selecting it loads the grid.
                     Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, "PCAT_" + nodeID.Substring(6)));
@@ -544,9 +544,9 @@ namespace Welririx.CDR.Building
             {
                 if (CurrentUser.HasAccess(2207))
                 {
-                    TreeNodeWeb instaPermitNode = new TreeNodeWeb("CCAT_" + nodeID.Substring(6), "Code Violations");
-                    instaPermitNode.IconUrl = "none";
-                    Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeID, instaPermitNode, true));
+                    TreeNodeWeb codeViolationNode = new TreeNodeWeb("CCAT_" + nodeID.Substring(6), "Code Violations");
+                    codeViolationNode.IconUrl = "none";
+                    Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeID, codeViolationNode, true));
                     Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, "CCAT_" + nodeID.Substring(6)));
                 }
             }
