@@ -1476,8 +1476,8 @@ namespace Welririx.CDR.Building
             {
                 IInspectionTypeCodeViolationGroup tempIInspCVG = (IInspectionTypeCodeViolationGroup)NewComponent("Welririx.CDR.Building.InspectionTypeCodeViolationGroup", CurrentUser);
                 IInspectionTypeCodeViolationGroupCollection tempIInspCVGColl = (IInspectionTypeCodeViolationGroupCollection)CompList.GetByID(m_inspCVGroupId);
-                IInspectionType tempIType1 = (IInspectionType)NewComponent("Welririx.CDR.Building.InspectionType", CurrentUser);
-                if (tempIInspCVG != null && tempIInspCVGColl != null && tempIType1 != null)
+                IInspectionType tempIType = (IInspectionType)NewComponent("Welririx.CDR.Building.InspectionType", CurrentUser);
+                if (tempIInspCVG != null && tempIInspCVGColl != null && tempIType != null)
                 {
 
                     GridState grid = (GridState)GetControlValueContaining("grInspTypes");
@@ -1496,29 +1496,29 @@ namespace Welririx.CDR.Building
                                 //Get the inspection type key from the popup, if it's seleted in the popup
                                 if (tempIInspCVG.InspectionType.ApplicationType.ApplicationType != (string)row.Cells["gcApplicationType"].Value || tempIInspCVG.InspectionType.Code != (string)row.Cells["gcInspectionType"].Value)
                                 {
-                                    tempIType1.Clear();
+                                    tempIType.Clear();
                                     if (GetStateValue("TypeKey") != null)
                                     {
                                         insTypeKey = (int)GetStateValue("TypeKey");
                                     }
-                                    tempIType1.InspectionTypeKey = insTypeKey;
-                                    tempIType1.Load();
+                                    tempIType.InspectionTypeKey = insTypeKey;
+                                    tempIType.Load();
                                     //If the inspty key is no longer valid, based on the inspection type and app type, get the typekey
-                                    if (tempIType1.Code != (string)row.Cells["gcInspectionType"].Value || tempIType1.ApplicationType.ApplicationType != (string)row.Cells["gcApplicationType"].Value)
+                                    if (tempIType.Code != (string)row.Cells["gcInspectionType"].Value || tempIType.ApplicationType.ApplicationType != (string)row.Cells["gcApplicationType"].Value)
                                     {
                                         insTypeKey = 0;
-                                        tempIType1.Clear();
-                                        tempIType1.ApplicationType.ApplicationType = (string)row.Cells["gcApplicationType"].Value;
-                                        result = tempIType1.ApplicationType.Load();
+                                        tempIType.Clear();
+                                        tempIType.ApplicationType.ApplicationType = (string)row.Cells["gcApplicationType"].Value;
+                                        result = tempIType.ApplicationType.Load();
                                         if (result.IsSuccess && !result.IsNoDataFound)
                                         {
-                                            tempIType1.ApplicationType = tempIType1.ApplicationType;
-                                            tempIType1.Code = (string)row.Cells["gcInspectionType"].Value;
-                                            result = tempIType1.Load();
-                                            tempIType1.ValidateInspectionType();
+                                            tempIType.ApplicationType = tempIType.ApplicationType;
+                                            tempIType.Code = (string)row.Cells["gcInspectionType"].Value;
+                                            result = tempIType.Load();
+                                            tempIType.ValidateInspectionType();
                                             if (result.IsSuccess && !result.IsNoDataFound)
                                             {
-                                                insTypeKey = tempIType1.InspectionTypeKey;
+                                                insTypeKey = tempIType.InspectionTypeKey;
                                             }
                                         }
                                     }
