@@ -1330,7 +1330,7 @@ namespace Welririx.CDR.Building
                 info[1] = tempApplicationType.ApplicationTypeKey;
                 // The caller's control id is stored per instance so PopupClosed knows which cell
                 // to fill.
-                VContext.Session[SessionPopupSource] = this.VContext.SourceID; ;
+                VContext.Session[SessionPopupSource] = this.VContext.SourceID;
                 result = CallChildApplet("Welririx.CDR.Building.BldgInspectionTypePopupApplet", new EventDelegate(PopupClosed), info);
             }
             else
@@ -1702,7 +1702,7 @@ namespace Welririx.CDR.Building
                 info[1] = tempApplicationType.ApplicationTypeKey;
                 // The caller's id is stored so PopupClosed writes the chosen review type back to
                 // the right cell.
-                VContext.Session[SessionPopupSource] = this.VContext.SourceID; ;
+                VContext.Session[SessionPopupSource] = this.VContext.SourceID;
                 result = CallChildApplet("Welririx.CDR.Building.BldgReviewTypePopupApplet", new EventDelegate(PopupClosed), info);
 
             }
@@ -2097,7 +2097,7 @@ namespace Welririx.CDR.Building
             Result result = Result.Success;
             // The source id is stored so PopupClosed can write the selected key back to the
             // calling control.
-            VContext.Session[SessionPopupSource] = this.VContext.SourceID; ;
+            VContext.Session[SessionPopupSource] = this.VContext.SourceID;
 
             result = CallChildApplet("Welririx.CDR.Building.BldgCodeViolationTypePopupApplet", new EventDelegate(PopupClosed), new object[1] { true });
 
